@@ -48,7 +48,7 @@ namespace Pelleren.DatabaseProvider
             XmlNodeList list = doc.SelectNodes("configuration/appSettings/add");
             string dalserviceip = (list[1]).Attributes["value"].Value;
             string dalservice = (list[2]).Attributes["value"].Value;
-            if (dalservice != "")
+            if (dalservice == "")
                 return;
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
@@ -135,6 +135,7 @@ namespace Pelleren.DatabaseProvider
         public static byte[] DataToByte(DataSet ds)
         {
             byte[] resultArray = null;
+            AppContext.SetSwitch("Switch.System.Data.AllowUnsafeSerializationFormatBinary", true);
             ds.RemotingFormat = System.Data.SerializationFormat.Binary;
             MemoryStream outStream = new MemoryStream();
             ds.WriteXml(outStream, System.Data.XmlWriteMode.WriteSchema);
