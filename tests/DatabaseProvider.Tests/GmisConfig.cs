@@ -11,10 +11,12 @@ namespace DatabaseProvider.Tests
 {
     /// <summary>
     /// Rewrites the test program's gmis.config with the given entries, in order, and puts the
-    /// shipped one back on Dispose. Both make the next Factory call read the file again.
+    /// shipped one back on Dispose, which also makes the next Factory call read it again.
     /// </summary>
     public sealed class GmisConfig : IDisposable
     {
+        /// <summary>"gmis_pwd" as gmis.config stores it</summary>
+        public const string Password = "HqZJlH9//Ex1foywBRh13A==";
         private readonly string shipped = File.ReadAllText(DbAccess.configFileName);
 
         public GmisConfig(params string[] values)
@@ -22,7 +24,6 @@ namespace DatabaseProvider.Tests
             File.WriteAllText(DbAccess.configFileName, "<configuration><appSettings>"
                 + string.Concat(values.Select(v => "<add key=\"k\" value=\"" + v + "\" />"))
                 + "</appSettings></configuration>");
-            DatabaseContext.Clear();
         }
 
         public void Dispose()
