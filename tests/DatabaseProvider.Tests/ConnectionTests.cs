@@ -1,4 +1,7 @@
+using System;
+using System.Collections;
 using System.Data;
+using System.Threading;
 using MySql.Data.MySqlClient;
 using Pelleren.DatabaseProvider;
 using Xunit;
@@ -26,6 +29,50 @@ namespace DatabaseProvider.Tests
                 DbAccess.CloseConnection();
             }
             Assert.Null(DbAccess.Conn);
+        }
+
+        [Fact]
+        public void WithoutTransactionSupportTheSharedConnectionIsOpenedAgain()
+        {
+            try
+            {
+                DbAccess.CreateConnection();
+                // Each call closes it when it is done; the next call must open it again.
+                DbAccess.Execute("SELECT 1");
+                DbAccess.Execute("SELECT 1");
+                Assert.Single(DbAccess.Query("SELECT 1", new ArrayList()).Tables);
+            }
+            finally
+            {
+                DbAccess.CloseConnection();
+            }
+        }
+
+        [Fact]
+        public void CallsOnAnotherConnectionCloseItUnderTransactionSupport()
+        {
+            DbAccess.Execute("CREATE TABLE IF NOT EXISTS conn_ids (id BIGINT)");
+            DbAccess.Execute("DELETE FROM conn_ids");
+            string conn = DbAccess.GetConnectionString() + ";Pooling=false";
+            const string insert = "INSERT INTO conn_ids SELECT CONNECTION_ID()";
+            DbAccess.TransactionSupport = true;
+            try
+            {
+                DbAccess.Query(insert, conn);
+                DbAccess.Execute(insert, conn);
+                DbAccess.Execute(insert, new ArrayList(), conn);
+                DbAccess.Execute(new[] { insert }, new ArrayList { new ArrayList() }, conn);
+            }
+            finally
+            {
+                DbAccess.TransactionSupport = false;
+            }
+            // A closed connection leaves the server's process list (soon after its quit arrives).
+            string open = "SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE ID IN (SELECT id FROM conn_ids)";
+            int left = 4;
+            for (int i = 0; i < 50 && left > 0; i++, Thread.Sleep(100))
+                left = Convert.ToInt32(DbAccess.Query(open).Tables[0].Rows[0][0]);
+            Assert.Equal(0, left);
         }
 
         [Fact]

@@ -44,6 +44,13 @@ namespace DatabaseProvider.Tests
         }
 
         [Fact]
+        public void StatementsPastTheParameterListRunWithoutParameters()
+        {
+            DbAccess.Execute(new[] { "INSERT INTO exec_test VALUES (@id, 'a')", "INSERT INTO exec_test VALUES (2, 'b')" }, new ArrayList { Id(1) }, DbAccess.GetConnectionString());
+            Assert.Equal(2, Count());
+        }
+
+        [Fact]
         public void FailuresRollBackOrComeBackAsText()
         {
             // The first insert runs, the second fails: the transaction takes both back.

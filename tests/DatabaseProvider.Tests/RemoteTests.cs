@@ -39,6 +39,7 @@ namespace DatabaseProvider.Tests
                     List<IDbDataParameter> outs = new List<IDbDataParameter> { new MySqlParameter("@twice", null) };
                     DbAccess.ExecSP("sp_double", new List<IDbDataParameter> { new MySqlParameter("@n", 4) }, ref outs);
                     Assert.Equal(8, outs[0].Value);
+                    Assert.ThrowsAny<Exception>(() => DbAccess.ExecSP("no_such_sp", new List<IDbDataParameter>(), ref outs));
                 }
             }
             finally

@@ -178,6 +178,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -217,7 +219,7 @@ namespace Pelleren.DatabaseProvider
 
                     if (ex.Message.Contains("已有打开的与此命令相关联的 DataReader，必须首先将它关闭"))
                     {
-                        Conn = null;
+                        CloseConnection();
                         conn = dbfactory.CreateConnection();
                         conn.ConnectionString = dbfactory.GetConnectionString();
                         conn.Open();
@@ -229,9 +231,10 @@ namespace Pelleren.DatabaseProvider
                             ada.SelectCommand = cmd;
                             ada.Fill(returnDs);
                         }
-                        catch
+                        catch (Exception retryEx)
                         {
-
+                            WriteLog(sql, retryEx);
+                            returnDs.Clear();
                         }
                     }
                     else
@@ -299,8 +302,7 @@ namespace Pelleren.DatabaseProvider
             finally
             {
                 cmd.Dispose();
-                if (!TransactionSupport)
-                    conn.Close();
+                conn.Close();
             }
             return ds1;
         }
@@ -376,6 +378,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -426,6 +430,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -462,6 +468,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -500,6 +508,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -588,8 +598,7 @@ namespace Pelleren.DatabaseProvider
             finally
             {
                 cmd.Dispose();
-                if (!TransactionSupport)
-                    conn.Close();
+                conn.Close();
 
             }
 
@@ -683,6 +692,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -737,6 +748,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -822,7 +835,7 @@ namespace Pelleren.DatabaseProvider
                     if (sql[k] != "")
                     {
                         cmd.CommandText = sql[k];
-                        ArrayList ar = paraList[k] as ArrayList;
+                        ArrayList ar = paraList.Count > k ? paraList[k] as ArrayList : null;
                         for (int j = 0; ar != null && j < ar.Count; j++)
                         {
 
@@ -844,8 +857,7 @@ namespace Pelleren.DatabaseProvider
             finally
             {
                 cmd.Dispose();
-                if (!TransactionSupport)
-                    conn.Close();
+                conn.Close();
             }
         }
         public static void ExecSP(string procName, List<IDbDataParameter> paras, ref List<IDbDataParameter> outparas)
@@ -869,6 +881,7 @@ namespace Pelleren.DatabaseProvider
                         }
                         catch
                         {
+                            throw;
                         }
                         tscope.Complete();
                     }
@@ -880,6 +893,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -953,6 +968,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -1016,6 +1033,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
@@ -1098,8 +1117,7 @@ namespace Pelleren.DatabaseProvider
             finally
             {
                 cmd.Dispose();
-                if (!TransactionSupport)
-                    conn.Close();
+                conn.Close();
             }
         }
         public static void ExecuteNonTransaction(string sql)
@@ -1127,6 +1145,8 @@ namespace Pelleren.DatabaseProvider
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
+            if (Conn != null && Conn.State == ConnectionState.Closed)
+                Conn.Open();
             if (Conn != null)
                 conn = Conn;
             else
