@@ -796,7 +796,7 @@ namespace Pelleren.DatabaseProvider
                     conn.Close();
             }
         }
-        public static void Execute(string[] sql, ArrayList paraList, string connnectionString)
+        public static void Execute(string[] sql, ArrayList paraList, string connectionString)
         {
             ChannelFactory<IDAL> DalFactory = CreateDAL();
             if (DalFactory != null)
@@ -808,7 +808,7 @@ namespace Pelleren.DatabaseProvider
                     tsOption.IsolationLevel = System.Transactions.IsolationLevel.ReadUncommitted;
                     using (TransactionScope tscope = new TransactionScope(TransactionScopeOption.Required, tsOption))
                     {
-                        _dal.ExecuteMultiWithParaAndConn(sql, ConvertParameter(paraList), connnectionString);
+                        _dal.ExecuteMultiWithParaAndConn(sql, ConvertParameter(paraList), connectionString);
                         tscope.Complete();
                     }
                     DalFactory.Close();
@@ -820,7 +820,7 @@ namespace Pelleren.DatabaseProvider
             IDbFactory dbfactory = dbCreator.CreateInstance();
 
             IDbConnection conn = dbfactory.CreateConnection();
-            conn.ConnectionString = connnectionString;
+            conn.ConnectionString = connectionString;
             conn.Open();
 
             IDbCommand cmd = dbfactory.CreateCommand();
