@@ -111,7 +111,7 @@ namespace Pelleren.DatabaseProvider
                 byte[] buffers = new byte[128];
                 while (true)
                 {
-                    int bytesRead = cp.Read(buffers, 0, 128);
+                    int bytesRead = cp.Read(buffers, 0, buffers.Length);
                     if (bytesRead == 0)
                         break;
                     outs.Write(buffers, 0, bytesRead);
@@ -640,7 +640,7 @@ namespace Pelleren.DatabaseProvider
                 string skipMethods = "ResponseWrite,ResponseWriteError," ;  // 过滤掉的方法名称
                 for (int inti = 1; inti < stFrames.Length; inti++)
                 {
-                    if (stFrames[inti].GetILOffset() == -1) break;
+                    if (stFrames[inti].GetILOffset() == StackFrame.OFFSET_UNKNOWN) break;
                     methodValue = stFrames[inti].GetMethod().Name ;
                     if (skipMethods.Contains(methodValue)) continue;
                     stackTraceMsg = stFrames[inti].GetMethod().ReflectedType.FullName + "." + methodValue + "() 文件名：" + stFrames[inti].GetMethod().Module + " ->" + stackTraceMsg;
@@ -1393,7 +1393,7 @@ namespace Pelleren.DatabaseProvider
             {
                 WSHttpBinding wsHttpBinding = new WSHttpBinding();
                 wsHttpBinding.TransactionFlow = false;
-                wsHttpBinding.MaxReceivedMessageSize = 2147483647;
+                wsHttpBinding.MaxReceivedMessageSize = int.MaxValue;
                 wsHttpBinding.SendTimeout = TimeSpan.FromMinutes(10);
                 wsHttpBinding.ReaderQuotas.MaxArrayLength = int.MaxValue;
                 wsHttpBinding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
