@@ -46,8 +46,7 @@ namespace Pelleren.DatabaseProvider
             XmlDocument doc = new XmlDocument();
             doc.Load(DbAccess.configFileName);
             XmlNodeList list = doc.SelectNodes("configuration/appSettings/add");
-            string dalserviceip = (list[1]).Attributes["value"].Value;
-            string dalservice = (list[2]).Attributes["value"].Value;
+            string dalservice = list[2].Attributes["value"].Value;
             if (dalservice == "")
                 return;
             Factory dbCreator = Factory.GetInstance();
@@ -134,12 +133,11 @@ namespace Pelleren.DatabaseProvider
         //dataset格式化为二进制
         public static byte[] DataToByte(DataSet ds)
         {
-            byte[] resultArray = null;
             AppContext.SetSwitch("Switch.System.Data.AllowUnsafeSerializationFormatBinary", true);
             ds.RemotingFormat = System.Data.SerializationFormat.Binary;
             MemoryStream outStream = new MemoryStream();
             ds.WriteXml(outStream, System.Data.XmlWriteMode.WriteSchema);
-            resultArray = outStream.ToArray();
+            byte[] resultArray = outStream.ToArray();
             outStream.Close();
             outStream.Dispose();
             return resultArray;
@@ -147,15 +145,13 @@ namespace Pelleren.DatabaseProvider
         //二进制dataset还原
         public static DataSet ByteToDataset(byte[] bArrayResult)
         {
-            DataSet resultDataset = null;
             MemoryStream ms = new MemoryStream(bArrayResult);
             DataSet data = new DataSet();
             data.ReadXml(ms);
 
-            resultDataset = data;
             ms.Close();
             ms.Dispose();
-            return resultDataset;
+            return data;
         }
 
 
@@ -464,7 +460,6 @@ namespace Pelleren.DatabaseProvider
         }
         public static string ExecuteWithException(string sql)
         {
-            DataSet returnDs = new DataSet();
             Factory dbCreator = Factory.GetInstance();
             IDbFactory dbfactory = dbCreator.CreateInstance();
             IDbConnection conn;
@@ -1338,14 +1333,12 @@ namespace Pelleren.DatabaseProvider
             conn.Open();
             IDbCommand cmd = dbfactory.CreateCommand();
             cmd.Connection = conn;
-            IDbDataAdapter ada = dbfactory.CreateDataAdapter();
             try
             {
                 string quotedName = "[" + (databaseName ?? "").Replace("]", "]]") + "]";
                 cmd.CommandText = "create database " + quotedName;
                 cmd.ExecuteNonQuery();
-                string tmp = "restore database " + quotedName + @" from disk='" + (fileName ?? "").Replace("'", "''") + "' with replace ";
-                cmd.CommandText = tmp;
+                cmd.CommandText = "restore database " + quotedName + @" from disk='" + (fileName ?? "").Replace("'", "''") + "' with replace ";
                 cmd.ExecuteNonQuery();
                 return true;
             }
@@ -1387,8 +1380,8 @@ namespace Pelleren.DatabaseProvider
             XmlDocument doc = new XmlDocument();
             doc.Load(DbAccess.configFileName);
             XmlNodeList list = doc.SelectNodes("configuration/appSettings/add");
-            string dalserviceip = (list[1]).Attributes["value"].Value;
-            string dalservice = (list[2]).Attributes["value"].Value;
+            string dalserviceip = list[1].Attributes["value"].Value;
+            string dalservice = list[2].Attributes["value"].Value;
             if (dalservice == "")
             {
                 WSHttpBinding wsHttpBinding = new WSHttpBinding();
