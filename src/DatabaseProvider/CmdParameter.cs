@@ -8,12 +8,12 @@ namespace DatabaseProvider
     /// <summary>
     /// Serializable over WCF. Only the name and value travel across the wire.
     /// </summary>
-    [DataContractAttribute()]
+    [DataContract]
     public class CmdParameter
     {
-        [DataMemberAttribute()]
+        [DataMember]
         public string ParameterName;
-        [DataMemberAttribute()]
+        [DataMember]
         public object Value;
     }
 }

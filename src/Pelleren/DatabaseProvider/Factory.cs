@@ -42,7 +42,7 @@ namespace Pelleren.DatabaseProvider
         }
 
         /// <summary>
-        /// Create database instance by DataBase.Config
+        /// Create database instance by gmis.config
         /// </summary>
         /// <returns></returns>
         public IDbFactory CreateInstance()
